@@ -45,7 +45,7 @@ namespace Cysavex.Utilities.PDF {
             }
         }
 
-        private static void ElaboraInBatch() {
+        internal static void ElaboraInBatch() {
             Helper.LogMsg(string.Format("Inizio Elaborazione   {0}", DateTime.Now));
             Helper.LogMsg(string.Format(""));
             try {

@@ -3104,13 +3104,13 @@ namespace Docx2Xbrl
                 if (iTableEnd == -1)
                     break;
                 iTableEnd += 8;
-                string sNewTable = sVal.Substring(iTableStart, iTableEnd - iTableStart + 1);
+                string sNewTable = sVal.Substring(iTableStart, iTableEnd - iTableStart);
 
                 //salta le tabelle in cascata
                 if (sNewTable.IndexOf("<table", 8) != -1)
                 {
                     // A skipped nested span is left as it is, and scanning goes on after it.
-                    iFindTableStart = iTableEnd + 1;
+                    iFindTableStart = iTableEnd;
                     continue;
                 }
 
@@ -3120,7 +3120,7 @@ namespace Docx2Xbrl
                 sNewTable = ProcessaTabellaHTML(sNewTable);
 
 
-                sVal = sVal.Remove(iTableStart, iTableEnd - iTableStart + 1);
+                sVal = sVal.Remove(iTableStart, iTableEnd - iTableStart);
                 sVal = sVal.Insert(iTableStart, sNewTable);
                 iFindTableStart = iTableStart + sNewTable.Length;
 
