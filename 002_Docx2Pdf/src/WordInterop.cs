@@ -27,10 +27,9 @@ public bool Start(bool bVisible)
 
  try
  {
-  // Word is created by its COM class id. If the class is not registered, CreateInstance throws and
-  // the catch clears oW, so a later call can try again.
-  Type wordType = Type.GetTypeFromCLSID( new Guid("000209FF-0000-0000-C000-000000000046") );
-  oW = (_Application)Activator.CreateInstance(wordType);
+  // Word is created through its coclass. If it cannot start, the catch clears oW, so a later call
+  // can try again.
+  oW = new Application();
   oW.Visible = bVisible;
  }
  catch(Exception e1)
