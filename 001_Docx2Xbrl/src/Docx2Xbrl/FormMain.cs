@@ -174,6 +174,46 @@ namespace Docx2Xbrl
         }
 
         /// <summary>
+        /// Numera le tabelle del documento (da 1, nell'ordine di Word) e aggancia ciascuna alla voce
+        /// della definizione che ne porta il numero: tFrom per il documento sorgente (bFrom), tTo per
+        /// quello di destinazione. Restituisce in iNumTab il numero di tabelle e scrive su swErr ogni
+        /// numero della definizione che il documento non ha. False solo se Word da' errore.
+        /// </summary>
+        bool CaricaElencoTabelle(bool bFrom, string sNomeDoc, Document oDoc, StreamWriter swErr, out int iNumTab)
+        {
+            iNumTab = 0;
+            try
+            {
+                iNumTab = oDoc.Tables.Count;
+                for (int i = 1; i <= iNumTab; i++)
+                {
+                    CnvDesc oCnv = bFrom ? CercaFrom(i) : CercaTo(i);
+                    if (oCnv != null)
+                    {
+                        if (bFrom)
+                            oCnv.tFrom = oDoc.Tables[i];
+                        else
+                            oCnv.tTo = oDoc.Tables[i];
+                    }
+                }
+
+                //tabelle della definizione non presenti nel documento
+                foreach (CnvDesc oCnv in m_pListaCnv)
+                {
+                    int iTab = bFrom ? oCnv.m_iFrom : oCnv.m_iTo;
+                    if (iTab > iNumTab)
+                        swErr.WriteLine("Tabella n. " + iTab.ToString() + " non presente in " + sNomeDoc);
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                swErr.WriteLine("Errore lettura tabelle di " + sNomeDoc + ": " + ex.Message);
+                return false;
+            }
+        }
+
+        /// <summary>
         /// Creates a new Word automation instance from a fixed COM class id, casts it to the Word
         /// Application interface and switches off Word's alert dialogs so automation calls do not
         /// stop on prompts. The Refresh and DoEvents calls keep the progress window painted around
@@ -189,7 +229,7 @@ namespace Docx2Xbrl
 
                 pBar.Refresh();
                 Application.DoEvents();
-                oW = (Microsoft.Office.Interop.Word.Application)Activator.CreateInstance(System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(new Guid("000209FF-0000-0000-C000-000000000046")));
+                oW = new Microsoft.Office.Interop.Word.Application();
 
                 // With alerts off, Open, Close and Paste never wait for a user answer in the
                 // hidden Word instance.
@@ -736,9 +776,9 @@ namespace Docx2Xbrl
                 foreach (string strFile in sListaFilepatch)
                 {
                     StreamReader swFile5 = new System.IO.StreamReader(strFile);
-                    fileProspettoName = strFile.LastIndexOf(@"\");
-                    // The name is cut after the last backslash, so the directory part never enters
-                    // the key.
+                    fileProspettoName = strFile.LastIndexOfAny(@"\/".ToCharArray());
+                    // The name is cut after the last backslash (or slash, as Mono joins the name),
+                    // so the directory part never enters the key.
                     nomeFileProspetto = strFile.Substring(fileProspettoName + 1);
                     nomeFileProspetto = nomeFileProspetto.ToUpper();
                     nomeFileProspetto = nomeFileProspetto.Replace(".CSV", "");
@@ -1383,6 +1423,125 @@ namespace Docx2Xbrl
                 MessageBox.Show(ex.Message, "Genera file PDF", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Environment.Exit(1);
             }
+        }
+
+        /// <summary>
+        /// Legge il bilancio gsFileDoc tramite Word e scrive i fatti delle sue tabelle. Il nome di una
+        /// tabella e' il primo segnalibro che contiene (nella prima riga, perche' estrai_html_da_tmp
+        /// prende la riga che segue il segnalibro). Il nome sceglie il gestore: ANAGRAFICA va a
+        /// WriteAnagra; un nome con righe in pdicTaxoBil a ElabTabBilancio; uno di taxo-descrizioni.csv
+        /// a ElabTabDesc; un prospetto di taxo-prospetti (riga 1 del CSV: '1;tipo;tupla', tipo
+        /// PROSPETTO, TUPLA o TUPLA_ORDINATA) a ElabTabProspetto o ai gestori delle tuple. Le altre
+        /// tabelle sono saltate. Poi le parti descrittive accodate in l_html_tds sono lette da una
+        /// copia HTML del documento e le note dei prospetti di bilancio sono scritte in un
+        /// footnoteLink. Restituisce false se Word non parte o se una tabella non e' stata scritta.
+        /// </summary>
+        Boolean ReadDoc(StreamWriter ofsXBRL, StreamWriter swLog, StreamWriter swErr)
+        {
+            lblOp.Text = "Lettura documento...";
+            Utility.send_msg_to_caller(0, 400, "Lettura documento");
+
+            Microsoft.Office.Interop.Word.Application pWord = ApriWord(swErr);
+            if (pWord == null)
+                return false;
+            Document oDoc = ApriDocx(Utility.gsFileDoc, true, pWord, swErr);
+            if (oDoc == null)
+            {
+                QuitWord(pWord);
+                return false;
+            }
+
+            Boolean bRes = true;
+            List<string> sFootNotes = new List<string>();
+            l_html_tds.Clear();
+            try
+            {
+                Microsoft.Office.Interop.Word.Selection oSelection = oDoc.ActiveWindow.Selection;
+                int iNumTab = oDoc.Tables.Count;
+                pBar.Maximum = iNumTab;
+                pBar.Value = 0;
+                for (int i = 1; i <= iNumTab; i++)
+                {
+                    Microsoft.Office.Interop.Word.Table oTable = oDoc.Tables[i];
+                    ++pBar.Value;
+                    pBar.Refresh();
+                    Application.DoEvents();
+
+                    string sTableName = "";
+                    foreach (Bookmark oBm in oTable.Range.Bookmarks)
+                    {
+                        sTableName = oBm.Name;
+                        break;
+                    }
+                    if (sTableName == "")
+                        continue;
+
+                    lblOp.Text = "Elaborazione tabella " + sTableName + "...";
+                    Utility.send_msg_to_caller(i * 100 / iNumTab, 400, "Elaborazione tabella " + sTableName);
+
+                    Boolean bOk = true;
+                    string sProspetto;
+                    if (sTableName.ToUpper() == "ANAGRAFICA")
+                        bOk = WriteAnagra(ofsXBRL, swLog, swErr, oTable);
+                    else if (Utility.pdicTaxoBil.Keys.Any(k => k.StartsWith(sTableName + ";")))
+                        bOk = ElabTabBilancio(ofsXBRL, swLog, swErr, oTable, sTableName, ref sFootNotes);
+                    else if (Utility.pdicTaxoDesc.ContainsKey(sTableName))
+                        bOk = ElabTabDesc(ofsXBRL, swLog, swErr, oTable, sTableName, oSelection);
+                    else if (Utility.pdicTaxoTab.TryGetValue(sTableName.ToUpper() + ";1", out sProspetto))
+                    {
+                        string[] sVet = sProspetto.Split(';');
+                        string sTipo = sVet.Length > 1 ? sVet[1].Trim().ToUpper() : "";
+                        string sNomeTupla = sVet.Length > 2 ? sVet[2].Trim() : "";
+                        if (sTipo == "TUPLA")
+                            bOk = ElabTabProspettoTupla(ofsXBRL, swLog, swErr, oTable, sTableName.ToUpper(), sNomeTupla);
+                        else if (sTipo == "TUPLA_ORDINATA")
+                            bOk = ElabTabProspettoTuplaOrdinata(ofsXBRL, swLog, swErr, oTable, sTableName.ToUpper(), sNomeTupla);
+                        else
+                            bOk = ElabTabProspetto(ofsXBRL, swLog, swErr, oTable, sTableName.ToUpper());
+                    }
+                    else
+                        swLog.WriteLine("tabella non gestita: " + sTableName);
+
+                    if (bOk == false)
+                        bRes = false;
+                }
+
+                //parti descrittive non lette dagli appunti: copia html del documento
+                if (l_html_tds.Count > 0)
+                {
+                    string s_html_file = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(Utility.gsFileDoc) + ".htm");
+                    object oFile = s_html_file;
+                    object oFormat = WdSaveFormat.wdFormatFilteredHTML;
+                    oDoc.SaveAs2(ref oFile, ref oFormat);
+                    processa_html_tds(s_html_file, Path.ChangeExtension(s_html_file, ".txt"), ofsXBRL, swLog, swErr);
+                }
+
+                //note a pie' di pagina dei prospetti di bilancio: 'id<TAB>testo'
+                if (sFootNotes.Count > 0)
+                {
+                    ofsXBRL.WriteLine("  <link:footnoteLink xlink:type=\"extended\" xlink:role=\"http://www.xbrl.org/2003/role/link\">");
+                    foreach (string sFn in sFootNotes)
+                    {
+                        string[] sVet = sFn.Split('\t');
+                        ofsXBRL.WriteLine("    <link:loc xlink:type=\"locator\" xlink:href=\"#" + sVet[0] + "\" xlink:label=\"" + sVet[0] + "_fatto\"/>");
+                        ofsXBRL.WriteLine("    <link:footnote xlink:type=\"resource\" xlink:label=\"" + sVet[0] + "_nota\" xlink:role=\"http://www.xbrl.org/2003/role/footnote\" xml:lang=\"it\">" + sVet[1] + "</link:footnote>");
+                        ofsXBRL.WriteLine("    <link:footnoteArc xlink:type=\"arc\" xlink:arcrole=\"http://www.xbrl.org/2003/arcrole/fact-footnote\" xlink:from=\"" + sVet[0] + "_fatto\" xlink:to=\"" + sVet[0] + "_nota\"/>");
+                    }
+                    ofsXBRL.WriteLine("  </link:footnoteLink>");
+                }
+            }
+            catch (System.Exception ex)
+            {
+                swErr.WriteLine("Errore lettura " + Utility.gsFileDoc + ": " + ex.Message);
+                swLog.WriteLine("Errore lettura " + Utility.gsFileDoc + ": " + ex.Message);
+                bRes = false;
+            }
+            finally
+            {
+                ChiudiDocx(oDoc, false, swErr);
+                QuitWord(pWord);
+            }
+            return bRes;
         }
 
         /// <summary>
