@@ -1,5 +1,7 @@
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using DocumentFormat.OpenXml.Packaging;
 using NUnit.Framework;
 using W = DocumentFormat.OpenXml.Wordprocessing;
@@ -12,12 +14,43 @@ namespace Tests
         static readonly string BIN = Path.GetFullPath(Path.Combine(TestContext.CurrentContext.TestDirectory, "..", "..", "..", "..", "001_Docx2Xbrl", "bin",
             Path.GetFileName(Path.GetDirectoryName(TestContext.CurrentContext.TestDirectory)), "net48"));
         string m_sDir;
+        Process m_servizio;
 
         [SetUp]
         public void Prepara()
         {
             m_sDir = Path.Combine(Path.GetTempPath(), "docx2xbrl_" + Path.GetRandomFileName());
             Directory.CreateDirectory(m_sDir);
+        }
+
+        [TearDown]
+        public void Chiudi()
+        {
+            if (m_servizio != null && !m_servizio.HasExited)
+                m_servizio.Kill();
+        }
+
+        /// <summary>Avvia lo stand-in del servizio XBRL su una porta libera di 127.0.0.1 e ne restituisce l'URL.</summary>
+        string AvviaServizio()
+        {
+            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int iPorta = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            m_servizio = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(TestContext.CurrentContext.TestDirectory, "XbrlService.exe") + "\" " + iPorta)
+                { UseShellExecute = false, RedirectStandardOutput = true });
+            m_servizio.StandardOutput.ReadLine(); // "In ascolto su ..."
+            return "http://127.0.0.1:" + iPorta + "/teniWeb/";
+        }
+
+        /// <summary>Istanza XBRL minima con un fatto monetario.</summary>
+        string Istanza()
+        {
+            string sFile = Path.Combine(m_sDir, "istanza.xbrl");
+            File.WriteAllText(sFile, "<xbrl xmlns=\"http://www.xbrl.org/2003/instance\" xmlns:itcc-ci=\"http://www.infocamere.it/itnn/fr/itcc/ci/2018-11-04\">" +
+                "<context id=\"c2025_i\"><entity><identifier scheme=\"s\">1</identifier></entity><period><instant>2025-12-31</instant></period></context>" +
+                "<unit id=\"EUR\"><measure>iso4217:EUR</measure></unit><itcc-ci:TotaleAttivo contextRef=\"c2025_i\" unitRef=\"EUR\" decimals=\"0\">2000</itcc-ci:TotaleAttivo></xbrl>");
+            return sFile;
         }
 
         /// <summary>Tabella Word con il nome come segnalibro nella prima cella.</summary>
@@ -68,13 +101,14 @@ namespace Tests
                 Assert.That(p.WaitForExit(120000), Is.True, "Docx2Xbrl non termina");
                 Assert.That(p.ExitCode, Is.EqualTo(0));
             }
-            return File.ReadAllText(Path.Combine(m_sDir, "ritorno.txt"));
+            string sRitorno = Path.Combine(m_sDir, "ritorno.txt");
+            return File.Exists(sRitorno) ? File.ReadAllText(sRitorno) : "";
         }
 
-        string Genera(string sDirRadice, string sDocx)
+        string Genera(string sDirRadice, string sDocx, string sAltro = "")
         {
             return Esegui("DirRadice=" + sDirRadice + "\nFileDoc=" + sDocx + "\nFileXbrl=" + Path.Combine(m_sDir, "out.xbrl") +
-                "\nTipoBilancio=ESE\nTassonomiaRif=2018-11-04\nDateBilancio=01012025-31122025;01012024-31122024\n");
+                "\nTipoBilancio=ESE\nTassonomiaRif=2018-11-04\nDateBilancio=01012025-31122025;01012024-31122024\n" + sAltro);
         }
 
         [Test]
@@ -125,6 +159,34 @@ namespace Tests
             StringAssert.Contains("Tabella n. 3 non presente in precedente.docx", sRitorno);
             using (var doc = WordprocessingDocument.Open(sA, false))
                 StringAssert.Contains("Descrizione dell'anno scorso", doc.MainDocumentPart.Document.Body.InnerText);
+        }
+
+        [Test]
+        public void Validazione_IstanzaGenerataInviataAlServizio()
+        {
+            string sDocx = Path.Combine(m_sDir, "bilancio.docx");
+            Docx(sDocx, Tabella("TB01", R("Stato patrimoniale", "2025", "2024"), R("Immobilizzazioni", "1.500", "1.200")));
+            string sRisultato = Path.Combine(m_sDir, "validazione.txt");
+            Assert.That(Genera(Path.Combine(BIN, "data"), sDocx, "[VALIDAZIONE]\nxbrlInstanceCompletePath=" + Path.Combine(m_sDir, "out.xbrl") +
+                "\nUrl=" + AvviaServizio() + "ProcessValidateRequest\nResultFile=" + sRisultato + "\n"), Is.Empty);
+            Assert.That(File.ReadAllText(sRisultato), Is.EqualTo("Istanza valida: 2 fatti, 4 context, 3 unit\n"));
+        }
+
+        [Test]
+        public void VisualizzazioneHtml_ScriveLaTabellaDeiFatti()
+        {
+            string sRisultato = Path.Combine(m_sDir, "istanza.html");
+            Esegui("[VISUALIZZAZIONE]\nxbrlInstanceCompletePath=" + Istanza() + "\nUrl=" + AvviaServizio() + "TebeServiceTransformRequest\noutputTF=html\nResultFile=" + sRisultato + "\n");
+            StringAssert.Contains("<tr><td>itcc-ci:TotaleAttivo</td><td>c2025_i</td><td>2025-12-31</td><td>EUR</td><td>2000</td></tr>", File.ReadAllText(sRisultato));
+        }
+
+        [Test]
+        public void VisualizzazionePdf_ScriveIlPdfDellaTabella()
+        {
+            string sRisultato = Path.Combine(m_sDir, "istanza.pdf");
+            Esegui("[VISUALIZZAZIONE]\nxbrlInstanceCompletePath=" + Istanza() + "\nUrl=" + AvviaServizio() + "TebeServiceTransformRequest\noutputTF=pdf\nResultFile=" + sRisultato + "\n");
+            using (Process p = Process.Start(new ProcessStartInfo("pdftotext", "\"" + sRisultato + "\" -") { UseShellExecute = false, RedirectStandardOutput = true }))
+                StringAssert.Contains("itcc-ci:TotaleAttivo", p.StandardOutput.ReadToEnd());
         }
     }
 }

@@ -1203,6 +1203,8 @@ namespace Docx2Xbrl
         {
 
             string sUrl = "https://webtelemaco.infocamere.it/teniWeb/ProcessValidateRequest";
+            if (Utility.gsVal_Url != "")
+                sUrl = Utility.gsVal_Url;
             try
             {
                 // modifica dimensioni form per scrivere esito elaborazione
@@ -1312,6 +1314,8 @@ namespace Docx2Xbrl
 
                 // URL Prova di pre-produzione
                 string sUrl = "https://tebenitra.infocamere.it/teniWeb/TebeServiceTransformRequest";
+                if (Utility.gsVis_Url != "")
+                    sUrl = Utility.gsVis_Url;
 
                 // Invio dei parametri tramite post
                 // Force Framework to use TLS 1.2
@@ -1377,6 +1381,8 @@ namespace Docx2Xbrl
 
                 // URL Prova di pre-produzione
                 string sUrl = "https://tebenitra.infocamere.it/teniWeb/TebeServiceTransformRequest";
+                if (Utility.gsVis_Url != "")
+                    sUrl = Utility.gsVis_Url;
 
                 // Invio dei parametri tramite post
                 // Force Framework to use TLS 1.2
@@ -1458,12 +1464,12 @@ namespace Docx2Xbrl
             {
                 Microsoft.Office.Interop.Word.Selection oSelection = oDoc.ActiveWindow.Selection;
                 int iNumTab = oDoc.Tables.Count;
-                pBar.Maximum = iNumTab;
                 pBar.Value = 0;
                 for (int i = 1; i <= iNumTab; i++)
                 {
                     Microsoft.Office.Interop.Word.Table oTable = oDoc.Tables[i];
-                    ++pBar.Value;
+                    // percentuale: il massimo resta 100, come lo attende CheckXbrl
+                    pBar.Value = i * 100 / iNumTab;
                     pBar.Refresh();
                     Application.DoEvents();
 

@@ -88,11 +88,13 @@ namespace Docx2Xbrl
         public static string gsVal_Result = "";
         public static string gsVal_TebeResponse = "";
         public static string gsVal_ShowWarnings = "";
+        public static string gsVal_Url = "";
 
         public static string gsVis_XbrlInstance = "";
         public static string gsVis_Token = "";
         public static string gsVis_outputTF = "";
         public static string gsVis_Result = "";
+        public static string gsVis_Url = "";
 
         public static string gsVersione = "9.0.1 del 7/10/2025";
         public static bool gbRiportaVersione = true;
@@ -244,6 +246,12 @@ namespace Docx2Xbrl
 
                 if (gsVal_Result.Length >= 1)
                     gsVal_Result = gsVal_Result.Substring(0, (gsVal_Result.Length - 1));
+
+                // Indirizzo del servizio di validazione; se manca vale quello scritto in CheckXbrl
+                gsVal_Url = ReadIniFileKey(sini, "VALIDAZIONE", "Url").ToString().Trim();
+
+                if (gsVal_Url.Length >= 1)
+                    gsVal_Url = gsVal_Url.Substring(0, (gsVal_Url.Length - 1));
                 #endregion
 
                 #region VISUALIZZAZIONE
@@ -269,6 +277,12 @@ namespace Docx2Xbrl
 
                 if (gsVis_outputTF == "")
                     gsVis_outputTF = "html";
+
+                // Indirizzo del servizio di visualizzazione; se manca vale quello scritto in Xbrl2Html e Xbrl2Pdf
+                gsVis_Url = ReadIniFileKey(sini, "VISUALIZZAZIONE", "Url").ToString().Trim();
+
+                if (gsVis_Url.Length >= 1)
+                    gsVis_Url = gsVis_Url.Substring(0, (gsVis_Url.Length - 1));
                 #endregion
 
                 #region BILANCIO
