@@ -2,7 +2,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using NUnit.Framework;
-using pdftron.PDF.PDFA;
 
 namespace Tests
 {
@@ -53,11 +52,36 @@ namespace Tests
         }
 
         [Test]
-        public void Verifica_PdfNonConformeDaErrori()
+        public void Finestra_ConverteLaCartellaEMostraIlLog()
         {
-            var verifica = new PDFACompliance(false, Path.Combine(m_sDir, "a.pdf"), null, PDFACompliance.Conformance.e_Level1B, null, 10, false);
-            Assert.That(verifica.GetErrorCount(), Is.GreaterThan(0));
-            Assert.Throws<System.Exception>(() => new PDFACompliance(false, Path.Combine(m_sDir, "note.txt"), null, PDFACompliance.Conformance.e_Level1B, null, 10, false));
+            string sLog = Path.Combine(Path.GetTempPath(), "SolnoTo.log");
+            File.Delete(sLog);
+            using (Process p = Process.Start(new ProcessStartInfo("mono", "\"" + EXE + "\" \"" + m_sDir + "\"") { UseShellExecute = false }))
+            {
+                try
+                {
+                    Stopwatch tempo = Stopwatch.StartNew();
+                    while (!(File.Exists(sLog) && Leggi(sLog).Contains("Fine elaborazione")))
+                    {
+                        Assert.That(tempo.Elapsed.TotalSeconds < 120 && !p.HasExited, Is.True, "elaborazione non conclusa");
+                        System.Threading.Thread.Sleep(500);
+                    }
+                }
+                finally
+                {
+                    if (!p.HasExited) p.Kill();
+                }
+            }
+            CollectionAssert.AreEquivalent(new[] { "a.pdf", "b.pdf" }, Directory.GetFiles(Path.Combine(m_sDir, "PDFA")).Select(Path.GetFileName));
+            StringAssert.Contains("[File Valido]", Log());
+        }
+
+        static string Leggi(string sFile)
+        {
+            using (var sr = new StreamReader(new FileStream(sFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete)))
+            {
+                return sr.ReadToEnd();
+            }
         }
     }
 }
