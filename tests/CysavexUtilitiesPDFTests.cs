@@ -20,11 +20,12 @@ namespace Tests
             File.WriteAllText(Path.Combine(m_sDir, "note.txt"), "non pdf");
         }
 
-        static void Esegui(string sExe, string sArgs)
+        static int Esegui(string sExe, string sArgs)
         {
             using (Process p = Process.Start(new ProcessStartInfo(sExe, sArgs) { UseShellExecute = false }))
             {
                 Assert.That(p.WaitForExit(120000), Is.True, sExe + " non termina");
+                return p.ExitCode;
             }
         }
 
@@ -36,11 +37,19 @@ namespace Tests
         [Test]
         public void Batch_ConverteLaCartellaInPdfA()
         {
-            Esegui("mono", "\"" + EXE + "\" \"" + m_sDir + "\" /NO");
+            Assert.That(Esegui("mono", "\"" + EXE + "\" \"" + m_sDir + "\" /NO"), Is.EqualTo(0));
             string sPdfA = Path.Combine(m_sDir, "PDFA");
             CollectionAssert.AreEquivalent(new[] { "a.pdf", "b.pdf" }, Directory.GetFiles(sPdfA).Select(Path.GetFileName));
             StringAssert.Contains(Path.Combine(sPdfA, "b.pdf") + "   [File Valido]", Log());
             StringAssert.Contains("Exit status: 0", Log());
+        }
+
+        [Test]
+        public void Batch_FileNonPdfDaCodiceDiUscitaDiErrore()
+        {
+            File.WriteAllText(Path.Combine(m_sDir, "c.pdf"), "non pdf");
+            Assert.That(Esegui("mono", "\"" + EXE + "\" \"" + m_sDir + "\" /NO"), Is.EqualTo(99));
+            StringAssert.Contains("Exit status: 99", Log());
         }
 
         [Test]

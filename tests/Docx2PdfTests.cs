@@ -32,16 +32,24 @@ namespace Tests
         {
             string sDir = NuovaCartella();
             string sDocx = Path.Combine(sDir, "in.docx");
+            // due sezioni con il numero di pagina a pie' di pagina: startpage vale per la prima
             using (var doc = WordprocessingDocument.Create(sDocx, DocumentFormat.OpenXml.WordprocessingDocumentType.Document))
             {
-                doc.AddMainDocumentPart().Document = new W.Document(new W.Body(
-                    new W.Paragraph(new W.Run(new W.Text("Nota integrativa"))), new W.SectionProperties()));
+                MainDocumentPart main = doc.AddMainDocumentPart();
+                FooterPart piede = main.AddNewPart<FooterPart>();
+                piede.Footer = new W.Footer(new W.Paragraph(new W.Run(new W.Text("Pagina ") { Space = DocumentFormat.OpenXml.SpaceProcessingModeValues.Preserve }),
+                    new W.SimpleField(new W.Run(new W.Text("1"))) { Instruction = " PAGE " }));
+                System.Func<W.SectionProperties> Sezione = () => new W.SectionProperties(new W.FooterReference { Type = W.HeaderFooterValues.Default, Id = main.GetIdOfPart(piede) });
+                main.Document = new W.Document(new W.Body(new W.Paragraph(new W.Run(new W.Text("Nota integrativa"))),
+                    new W.Paragraph(new W.ParagraphProperties(Sezione())), new W.Paragraph(new W.Run(new W.Text("Allegati"))), Sezione()));
             }
             Assert.That(EseguiJob(sDir, sDocx), Is.Empty);
             string sPdf = Path.Combine(sDir, "out.pdf");
             Assert.That(File.Exists(sPdf), Is.True);
             using (Process p = Process.Start(new ProcessStartInfo("pdftotext", "\"" + sPdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true }))
                 StringAssert.Contains("Testo di chiusura", p.StandardOutput.ReadToEnd());
+            using (Process p = Process.Start(new ProcessStartInfo("pdftotext", "-l 1 \"" + sPdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true }))
+                StringAssert.Contains("Pagina 3", p.StandardOutput.ReadToEnd());
             StringAssert.Contains("pdfaid:part", File.ReadAllText(sPdf));
         }
 

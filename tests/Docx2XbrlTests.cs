@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using DocumentFormat.OpenXml.Packaging;
@@ -63,7 +64,7 @@ namespace Tests
                 for (int c = 0; c < righe[r].Length; c++)
                 {
                     W.Paragraph p = new W.Paragraph();
-                    if (r == 0 && c == 0)
+                    if (r == 0 && c == 0 && sNome != "")
                     {
                         p.Append(new W.BookmarkStart { Name = sNome, Id = sNome.GetHashCode().ToString() });
                         p.Append(new W.BookmarkEnd { Id = sNome.GetHashCode().ToString() });
@@ -115,10 +116,13 @@ namespace Tests
         public void Generazione_ScriveIFattiDelleTabelle()
         {
             string sDocx = Path.Combine(m_sDir, "bilancio.docx");
+            // la descrizione termina con una tabella
+            W.Table tDesc = Tabella("DESC01", R("Criteri di valutazione"), R("Costo storico"));
+            tDesc.Elements<W.TableRow>().Last().GetFirstChild<W.TableCell>().Append(Tabella("", R("Voce", "Aliquota"), R("Impianti", "10%")));
             Docx(sDocx,
                 Tabella("ANAGRAFICA", R("Dati anagrafici", ""), R("", ""), R("", ""), R("Denominazione", "Rossi & Figli S.r.l."), R("Sede", "Roma"), R("Capitale sociale", "10.000,00")),
                 Tabella("TB01", R("Stato patrimoniale", "2025", "2024"), R("Immobilizzazioni", "1.500", "1.200"), R("Totale attivo", "2.000 vedi nota", "1.800")),
-                Tabella("DESC01", R("Criteri di valutazione"), R("Costo storico")),
+                tDesc,
                 Tabella("DIPENDENTI", R("Dipendenti", "Numero"), R("", ""), R("Impiegati", "3,5")),
                 Tabella("PARTECIPAZIONI", R("Partecipazioni", "", "", ""), R("", "Nome", "Quota", "Valore"), R("", "Alfa S.p.A.", "25%", "400"), R("Totale", "", "", "400")));
             Assert.That(Genera(Path.Combine(BIN, "data"), sDocx), Is.Empty);
@@ -130,7 +134,7 @@ namespace Tests
             StringAssert.Contains("<itcc-ci:TotaleImmobilizzazioni contextRef = \"p2024_i\" unitRef=\"EUR\" decimals=\"0\" >1200</itcc-ci:TotaleImmobilizzazioni>", sXbrl);
             StringAssert.Contains("id=\"T0001_0003_c\">2000</itcc-ci:TotaleAttivo>", sXbrl);
             StringAssert.Contains("xlink:label=\"T0001_0003_c_nota\" xlink:role=\"http://www.xbrl.org/2003/role/footnote\" xml:lang=\"it\">vedi nota</link:footnote>", sXbrl);
-            StringAssert.Contains("Costo storico", sXbrl);
+            StringAssert.Contains("Costo storico&lt;/p&gt;&lt;table class=&quot;usertable&quot;&gt;", sXbrl);
             StringAssert.Contains(">3.5</itcc-ci:NumeroMedioDipendentiImpiegati>", sXbrl);
             StringAssert.Contains(" <itcc-ci:DettaglioPartecipazioni>", sXbrl);
             StringAssert.Contains(">400</itcc-ci:PartecipazioniValoreBilancioTotale>", sXbrl);

@@ -121,8 +121,10 @@ internal class Tabella
             return false;
         }
 
-        // Looks only for a root element named table; if absent the overload receives null.
+        // Looks only for a root element named table; any other root is reported as false.
         XmlNode xtTab = xd.SelectSingleNode("table");
+        if (xtTab == null)
+            return false;
         return CaricaDaXml(xtTab);
     }
 

@@ -206,7 +206,7 @@ if( iStartingPage<2) return true;   //default di word o incosistente
     
 try
 {
- oDoc.ActiveWindow.Selection.Sections[1].Headers[WdHeaderFooterIndex.wdHeaderFooterFirstPage].PageNumbers.StartingNumber = iStartingPage;
+ oDoc.Sections[1].Headers[WdHeaderFooterIndex.wdHeaderFooterFirstPage].PageNumbers.StartingNumber = iStartingPage;
 }
 catch
 {

@@ -77,10 +77,11 @@ namespace Cysavex.Utilities.PDF {
 
             Helper.LogMsg(pad1 + filePDFA);
 
-            // The first object converts the source; the second only validates the saved output.
-            // The reference from the first is replaced without Dispose.
+            // The first object converts the source and is disposed before the second only
+            // validates the saved output.
             compilance = new PDFACompliance(true, filePDF, null, PDFACompliance.Conformance.e_Level1B, null, 10, false);
             compilance.SaveAs(filePDFA, true);
+            compilance.Dispose();
 
             //Test convert PDFA
             compilance = new PDFACompliance(false, filePDFA, null, PDFACompliance.Conformance.e_Level1B, null, 10, false);
@@ -118,9 +119,10 @@ namespace Cysavex.Utilities.PDF {
                     // object.
                     for (int j = 0; j < num_refs; )
                     {
-                        Helper.LogMsg(string.Format(pad4 + "{0}", pdf_a.GetRefObj(err, j)));
+                        string sObj = string.Format(pad4 + "{0}", pdf_a.GetRefObj(err, j));
                         if (++j != num_refs)
-                            Console.Write(", ");
+                            sObj += ",";
+                        Helper.LogMsg(sObj);
                     }
                 }
             }

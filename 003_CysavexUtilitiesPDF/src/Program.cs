@@ -9,7 +9,7 @@ namespace Cysavex.Utilities.PDF {
         /// Punto di ingresso principale dell'applicazione.
         /// </summary>
         [STAThread]
-        static void Main(string[] args) {
+        static int Main(string[] args) {
             try {
                 // args[0] may be a folder or a single PDF; its attributes decide the mode.
                 if (args.Length < 1)
@@ -43,6 +43,8 @@ namespace Cysavex.Utilities.PDF {
                 // Startup errors are shown in a message box even when batch mode was requested.
                 System.Windows.Forms.MessageBox.Show("Errore: " + exc.Message, "SolnoTo", MessageBoxButtons.OK);
             }
+            // The exit status logged at the end of the run is also the process exit code.
+            return Helper.ExitStato;
         }
 
         internal static void ElaboraInBatch() {

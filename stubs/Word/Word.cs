@@ -60,6 +60,7 @@ namespace Microsoft.Office.Interop.Word
     {
         Window ActiveWindow { get; }
         Tables Tables { get; }
+        Sections Sections { get; }
         void Close(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument);
         void SaveAs2(ref object FileName, ref object FileFormat);
         void ExportAsFixedFormat(string OutputFileName, WdExportFormat ExportFormat, bool OpenAfterExport, WdExportOptimizeFor OptimizeFor, WdExportRange Range, int From, int To, WdExportItem Item, bool IncludeDocProps, bool KeepIRM, WdExportCreateBookmarks CreateBookmarks, bool DocStructureTags, bool BitmapMissingFonts, bool UseISO19005_1);
@@ -136,7 +137,9 @@ namespace Microsoft.Office.Interop.Word
             p.AppendChild(new W.Run(new W.Text(Text) { Space = DocumentFormat.OpenXml.SpaceProcessingModeValues.Preserve }));
         }
 
-        public Sections Sections { get { return new SectionsClass(Body); } }
+        // il documento ha tutte le sezioni; la selezione, in fondo al documento, solo l'ultima
+        public Sections Sections { get { return new SectionsClass(Body.Descendants<W.SectionProperties>().ToArray()); } }
+        Sections Selection.Sections { get { return new SectionsClass(Body.Descendants<W.SectionProperties>().Reverse().Take(1).ToArray()); } }
 
         public void Close(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument)
         {
@@ -332,18 +335,18 @@ namespace Microsoft.Office.Interop.Word
     public interface HeaderFooter { PageNumbers PageNumbers { get; } }
     public interface PageNumbers { int StartingNumber { get; set; } }
 
-    /// <summary>Sezioni del documento: il numero iniziale di pagina sta nel w:pgNumType della sezione.</summary>
+    /// <summary>Sezioni del documento o della selezione: il numero iniziale di pagina sta nel w:pgNumType della sezione.</summary>
     class SectionsClass : Sections, Section, HeadersFooters, HeaderFooter, PageNumbers
     {
-        readonly W.Body m_body;
+        readonly W.SectionProperties[] m_sezioni;
         W.SectionProperties m_sp;
-        public SectionsClass(W.Body body) { m_body = body; }
+        public SectionsClass(W.SectionProperties[] sezioni) { m_sezioni = sezioni; }
 
         public Section this[int Index]
         {
             get
             {
-                m_sp = m_body.Descendants<W.SectionProperties>().ElementAt(Index - 1);
+                m_sp = m_sezioni[Index - 1];
                 return this;
             }
         }

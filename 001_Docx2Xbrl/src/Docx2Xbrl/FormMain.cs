@@ -136,6 +136,7 @@ namespace Docx2Xbrl
                     }
                 }
             }
+            swDef.Close();
 
             // An empty list counts as failure even when the file was read without errors.
             return (m_pListaCnv.Count > 0) ? true : false;
@@ -382,8 +383,9 @@ namespace Docx2Xbrl
             }
               bRes= true;
             }
-            catch
+            catch (Exception ex)
             {
+              swErr.WriteLine("Errore copia descrizioni: " + ex.Message);
             }
           return bRes;
 
@@ -646,21 +648,23 @@ namespace Docx2Xbrl
                 sMessage = lblOp.Text = "Caricamento della tassonomia...";
                 // In taxo.csv the first line is a header and blank lines are skipped; any repeated
                 // first field makes Add throw and aborts the whole load.
-                StreamReader swFile = new System.IO.StreamReader(Utility.gsDirRadice + @"\taxo.csv"); //apre il flusso in lettura
-                while ((sLine = swFile.ReadLine()) != null) //legge una riga da file
+                using (StreamReader swFile = new System.IO.StreamReader(Utility.gsDirRadice + @"\taxo.csv")) //apre il flusso in lettura
                 {
-                    iRow += 1;
-                    sLine = sLine.Trim();
-                    if (iRow > 1 && sLine != "")
+                    while ((sLine = swFile.ReadLine()) != null) //legge una riga da file
                     {
-                        sVet = sLine.Split(';'); //carica un vettore con i singoli elementi trovati
+                        iRow += 1;
+                        sLine = sLine.Trim();
+                        if (iRow > 1 && sLine != "")
+                        {
+                            sVet = sLine.Split(';'); //carica un vettore con i singoli elementi trovati
 
-                        Utility.pdicTaxo.Add(sVet[0].ToString().Trim(), sLine);
-                    }
-                } //Fine While
+                            Utility.pdicTaxo.Add(sVet[0].ToString().Trim(), sLine);
+                        }
+                    } //Fine While
 
-                swFile.Close();
-                swFile.Dispose();
+                    swFile.Close();
+                    swFile.Dispose();
+                }
 
                 string sFileTaxoBilancio = "";
                 string sFileTaxoRendiconto = "";
@@ -699,28 +703,30 @@ namespace Docx2Xbrl
                     // iRow is reset above, so here it skips the balance file's header line. The
                     // cash-flow loop uses its own rowCount for that, because iRow keeps counting
                     // across both files.
-                    StreamReader swFile2 = new System.IO.StreamReader(sFileTaxoBilancio);
-                    while ((sLine = swFile2.ReadLine()) != null) //legge una riga da file
+                    using (StreamReader swFile2 = new System.IO.StreamReader(sFileTaxoBilancio))
                     {
-                        iRow = iRow + 1;
-                        sLine = sLine.Trim();
-                        sVet = sLine.Split(';');
-
-                        if (iRow > 1 && sLine != "")
+                        while ((sLine = swFile2.ReadLine()) != null) //legge una riga da file
                         {
-                            // Rows with an empty second field have no row number and are skipped.
-                            // Fields 'AB' and '7' give the key 'AB;7', which is the same form
-                            // RetVoceTaxo builds from a table name and a Word row.
-                            if (sVet[1].ToString().Trim() != "")
+                            iRow = iRow + 1;
+                            sLine = sLine.Trim();
+                            sVet = sLine.Split(';');
+
+                            if (iRow > 1 && sLine != "")
                             {
-                                sKey = sVet[0].ToString().Trim() + ";" + sVet[1].ToString().Trim();
-                                Utility.pdicTaxoBil.Add(sKey, sLine);
+                                // Rows with an empty second field have no row number and are skipped.
+                                // Fields 'AB' and '7' give the key 'AB;7', which is the same form
+                                // RetVoceTaxo builds from a table name and a Word row.
+                                if (sVet[1].ToString().Trim() != "")
+                                {
+                                    sKey = sVet[0].ToString().Trim() + ";" + sVet[1].ToString().Trim();
+                                    Utility.pdicTaxoBil.Add(sKey, sLine);
+                                }
                             }
                         }
-                    }
 
-                    swFile2.Close();
-                    swFile2.Dispose();
+                        swFile2.Close();
+                        swFile2.Dispose();
+                    }
 
                     //se presente viene caricato il taxo-rendiconto.csv                
                     if (sFileTaxoRendiconto != "")
@@ -729,43 +735,47 @@ namespace Docx2Xbrl
 
                         // Cash-flow rows go into the same dictionary as balance rows, so a table
                         // name and row number present in both files makes Add throw.
-                        StreamReader swFile3 = new System.IO.StreamReader(sFileTaxoRendiconto);
-                        int rowCount = 0;
-                        while ((sLine = swFile3.ReadLine()) != null) //legge una riga da file
+                        using (StreamReader swFile3 = new System.IO.StreamReader(sFileTaxoRendiconto))
                         {
-                            iRow = iRow + 1;
-                            rowCount = rowCount + 1;
-                            sLine = sLine.Trim();
-                            sVet = sLine.Split(';');
-                            if (rowCount > 1 && sLine != "")
+                            int rowCount = 0;
+                            while ((sLine = swFile3.ReadLine()) != null) //legge una riga da file
                             {
-                                if (sVet[1].ToString().Trim() != "")
+                                iRow = iRow + 1;
+                                rowCount = rowCount + 1;
+                                sLine = sLine.Trim();
+                                sVet = sLine.Split(';');
+                                if (rowCount > 1 && sLine != "")
                                 {
-                                    sKey = sVet[0].ToString().Trim() + ";" + sVet[1].ToString().Trim();
-                                    Utility.pdicTaxoBil.Add(sKey, sLine);
+                                    if (sVet[1].ToString().Trim() != "")
+                                    {
+                                        sKey = sVet[0].ToString().Trim() + ";" + sVet[1].ToString().Trim();
+                                        Utility.pdicTaxoBil.Add(sKey, sLine);
+                                    }
                                 }
                             }
+                            swFile3.Close();
+                            swFile3.Dispose();
                         }
-                        swFile3.Close();
-                        swFile3.Dispose();
                     }
                 }
 
                 sMessage = lblOp.Text = "Caricamento delle descrizioni...";
                 //taxo-descrizioni.csv
-                StreamReader swFile4 = new System.IO.StreamReader(Utility.gsDirRadice + @"\taxo-descrizioni.csv");
-                while ((sLine = swFile4.ReadLine()) != null) //legge una riga da file
+                using (StreamReader swFile4 = new System.IO.StreamReader(Utility.gsDirRadice + @"\taxo-descrizioni.csv"))
                 {
-                    sLine = sLine.Trim();
-                    if (sLine != "")
+                    while ((sLine = swFile4.ReadLine()) != null) //legge una riga da file
                     {
-                        sVet = sLine.Split(';');
+                        sLine = sLine.Trim();
+                        if (sLine != "")
+                        {
+                            sVet = sLine.Split(';');
 
-                        Utility.pdicTaxoDesc.Add(sVet[0].ToString().Trim(), sLine);
+                            Utility.pdicTaxoDesc.Add(sVet[0].ToString().Trim(), sLine);
+                        }
                     }
+                    swFile4.Close();
+                    swFile4.Dispose();
                 }
-                swFile4.Close();
-                swFile4.Dispose();
 
 
                 sMessage = lblOp.Text = "Caricamento dei prospetti...";
@@ -775,31 +785,33 @@ namespace Docx2Xbrl
                 int fileProspettoName = 0;
                 foreach (string strFile in sListaFilepatch)
                 {
-                    StreamReader swFile5 = new System.IO.StreamReader(strFile);
-                    fileProspettoName = strFile.LastIndexOfAny(@"\/".ToCharArray());
-                    // The name is cut after the last backslash (or slash, as Mono joins the name),
-                    // so the directory part never enters the key.
-                    nomeFileProspetto = strFile.Substring(fileProspettoName + 1);
-                    nomeFileProspetto = nomeFileProspetto.ToUpper();
-                    nomeFileProspetto = nomeFileProspetto.Replace(".CSV", "");
-                    sMessage = lblOp.Text = "Caricamento del prospetto " + nomeFileProspetto + " ...";
-                    int rigaProspetto = 0;
-                    while ((sLine = swFile5.ReadLine()) != null) //legge una riga da file
+                    using (StreamReader swFile5 = new System.IO.StreamReader(strFile))
                     {
-                        rigaProspetto = rigaProspetto + 1;
-                        sMessage = "Caricamento del prospetto " + nomeFileProspetto + " riga: " + rigaProspetto.ToString();
-                        sVet = sLine.Split(';');
-
-                        // Lines whose first field is empty or '0' are skipped; this also drops
-                        // blank lines, because splitting an empty string yields one empty field.
-                        if (sVet[0].ToString().Trim() != "" && sVet[0].ToString().Trim() != "0")
+                        fileProspettoName = strFile.LastIndexOfAny(@"\/".ToCharArray());
+                        // The name is cut after the last backslash (or slash, as Mono joins the name),
+                        // so the directory part never enters the key.
+                        nomeFileProspetto = strFile.Substring(fileProspettoName + 1);
+                        nomeFileProspetto = nomeFileProspetto.ToUpper();
+                        nomeFileProspetto = nomeFileProspetto.Replace(".CSV", "");
+                        sMessage = lblOp.Text = "Caricamento del prospetto " + nomeFileProspetto + " ...";
+                        int rigaProspetto = 0;
+                        while ((sLine = swFile5.ReadLine()) != null) //legge una riga da file
                         {
-                            sKey = nomeFileProspetto + ";" + sVet[0].ToString().Trim();
-                            Utility.pdicTaxoTab.Add(sKey, sLine);
+                            rigaProspetto = rigaProspetto + 1;
+                            sMessage = "Caricamento del prospetto " + nomeFileProspetto + " riga: " + rigaProspetto.ToString();
+                            sVet = sLine.Split(';');
+
+                            // Lines whose first field is empty or '0' are skipped; this also drops
+                            // blank lines, because splitting an empty string yields one empty field.
+                            if (sVet[0].ToString().Trim() != "" && sVet[0].ToString().Trim() != "0")
+                            {
+                                sKey = nomeFileProspetto + ";" + sVet[0].ToString().Trim();
+                                Utility.pdicTaxoTab.Add(sKey, sLine);
+                            }
                         }
+                        swFile5.Close();
+                        swFile5.Dispose();
                     }
-                    swFile5.Close();
-                    swFile5.Dispose();
                     // Cleared after each file so that an error in the next file's open is not
                     // reported with a stale row number.
                     sMessage = "";
@@ -2862,7 +2874,7 @@ namespace Docx2Xbrl
             //trova il primo simbolo di chiusura tag >
             j = sVal.IndexOf('>', iInit);
             //verifica quale sia il più vicino
-            if (i < j)
+            if (i >= 0 && (i < j || j < 0))
             {
                 // The space must come after iInit, so a token is never empty in this case.
                 if (i > iInit)
@@ -3644,8 +3656,8 @@ namespace Docx2Xbrl
             try
             {
                 Boolean bOk = true;
-                // The seven cell references are declared outside the row loop, so each row
-                // overwrites only the columns it actually has.
+                // The seven cell references are declared outside the row loop and cleared for each
+                // row, so a row without a column skips it instead of reusing the previous row's cell.
                 Microsoft.Office.Interop.Word.Cell oCL11 = null;
                 Microsoft.Office.Interop.Word.Cell oCL12 = null;
                 Microsoft.Office.Interop.Word.Cell oCL13 = null;
@@ -3662,6 +3674,7 @@ namespace Docx2Xbrl
 
                     //ogni riga è parsata
                     iCol = 0;
+                    oCL11 = oCL12 = oCL13 = oCL14 = oCL15 = oCL16 = oCL17 = null;
 
                     bTotalRow = false;
                     bTuffoSemplice = false;
@@ -3754,6 +3767,8 @@ namespace Docx2Xbrl
                                 iCol = 8;
                                 break;
                           }
+                        if (oCL1I == null)
+                            continue;
                         // Escaping and ClearEscape run here instead of during collection, because
                         // only references were stored.
                         sCol = oCL1I.Range.Text.Trim();

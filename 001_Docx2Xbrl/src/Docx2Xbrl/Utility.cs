@@ -440,10 +440,11 @@ namespace Docx2Xbrl
                     if (gsEsciEChiudi.Length >= 1)
                         gsEsciEChiudi = gsEsciEChiudi.Substring(0, (gsEsciEChiudi.Length - 1));
 
-                    // The folder is the part before the last backslash, for example "C:\out\r.txt"
-                    // gives "C:\out". It must already exist.
-                    i = gsFileRitorno.LastIndexOf("\\");
-                    sFileRitorno = gsFileRitorno.Substring(0, i);
+                    // The folder is the part before the last backslash (or slash), for example
+                    // "C:\out\r.txt" gives "C:\out"; a bare file name stays in the current folder.
+                    // It must already exist.
+                    i = gsFileRitorno.LastIndexOfAny(@"\/".ToCharArray());
+                    sFileRitorno = (i >= 0) ? gsFileRitorno.Substring(0, i) : Directory.GetCurrentDirectory();
 
                     if (!Directory.Exists(sFileRitorno))
                     {
@@ -513,10 +514,14 @@ namespace Docx2Xbrl
                 if (sFormattaTabelleUtente == "NO")
                     gbFormattaTabelleUtente = false;
 
-                gsTitle = ReadIniFileKey(sini, "IMPOSTAZIONI", "TitoloFinestra").ToString().Trim();
-                if (gsTitle.Length >= 1)
-                    gsTitle = gsTitle.Substring(0, (gsTitle.Length - 1));
-                if (gsTitle.Trim() == "") gsTitle = "Generazione File XBRL";
+                // The description copy keeps the title read from TitoloConversioni.
+                if (!gbConvertDesc)
+                {
+                    gsTitle = ReadIniFileKey(sini, "IMPOSTAZIONI", "TitoloFinestra").ToString().Trim();
+                    if (gsTitle.Length >= 1)
+                        gsTitle = gsTitle.Substring(0, (gsTitle.Length - 1));
+                    if (gsTitle.Trim() == "") gsTitle = "Generazione File XBRL";
+                }
 
                 // Reset before reading, so only an exact upper-case NO disables it. Unlike the
                 // keys above, this value is not upper-cased.
