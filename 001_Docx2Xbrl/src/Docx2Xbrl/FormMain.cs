@@ -782,15 +782,15 @@ namespace Docx2Xbrl
                 //taxo-prospetti
                 string[] sListaFilepatch = System.IO.Directory.GetFiles(Utility.gsDirRadice + @"\taxo-prospetti\", "*.csv", SearchOption.TopDirectoryOnly);
                 string nomeFileProspetto = "";
-                int fileProspettoName = 0;
+                int iUltimaBarra = 0;
                 foreach (string strFile in sListaFilepatch)
                 {
                     using (StreamReader swFile5 = new System.IO.StreamReader(strFile))
                     {
-                        fileProspettoName = strFile.LastIndexOfAny(@"\/".ToCharArray());
+                        iUltimaBarra = strFile.LastIndexOfAny(@"\/".ToCharArray());
                         // The name is cut after the last backslash (or slash, as Mono joins the name),
                         // so the directory part never enters the key.
-                        nomeFileProspetto = strFile.Substring(fileProspettoName + 1);
+                        nomeFileProspetto = strFile.Substring(iUltimaBarra + 1);
                         nomeFileProspetto = nomeFileProspetto.ToUpper();
                         nomeFileProspetto = nomeFileProspetto.Replace(".CSV", "");
                         sMessage = lblOp.Text = "Caricamento del prospetto " + nomeFileProspetto + " ...";
@@ -2384,30 +2384,30 @@ namespace Docx2Xbrl
 
             // Bare '<br>' tags were already removed, so this loop only meets tags with attributes
             // or an existing '/'.
-            int ix_time = 0;
+            int i_br = 0;
             while (true) //trasforma i restanti tag br in tag xml ben formati (self closed)
             {
-              ix_time = sTest.IndexOf("<br", ix_time);
-              if (ix_time < 0)
+              i_br = sTest.IndexOf("<br", i_br);
+              if (i_br < 0)
                 break;
               // Scans to the tag's '>' while remembering the last character before it; an unclosed
               // tag stops the loop.
-              int i_7 = ix_time + 3;
-              char c_7 = ' ';
-              for (; i_7 < sTest.Length && sTest[i_7] != '>'; ++i_7)
+              int i_fine_tag = i_br + 3;
+              char c_prima_fine = ' ';
+              for (; i_fine_tag < sTest.Length && sTest[i_fine_tag] != '>'; ++i_fine_tag)
               {
-                c_7 = sTest[i_7];
+                c_prima_fine = sTest[i_fine_tag];
               }
-              if (i_7 >= sTest.Length)
+              if (i_fine_tag >= sTest.Length)
                 break;
               // A '/' is inserted only when the character before '>' is not already '/', so
               // '<br/>' stays as it is.
-              if (c_7 != '/')
+              if (c_prima_fine != '/')
               {
-                sTest = sTest.Insert(i_7, "/");
-                ++i_7;
+                sTest = sTest.Insert(i_fine_tag, "/");
+                ++i_fine_tag;
               }
-              ix_time = i_7;
+              i_br = i_fine_tag;
             }
 
             // HtmlEncode escapes '<', '>', '&' and quotes, so markup from descriptive cells is
@@ -3475,7 +3475,7 @@ namespace Docx2Xbrl
 
             string sVoceTaxo = "";
             Boolean bTotalRow = false;
-            Boolean bTuffoSemplice = false;
+            Boolean bTuplaAperta = false;
             string sPeriodo = "";
 
             try
@@ -3494,7 +3494,7 @@ namespace Docx2Xbrl
                     // Both flags are reset per row, so each row decides on its own whether it is a
                     // total row and whether a tuple is open.
                     bTotalRow = false;
-                    bTuffoSemplice = false;
+                    bTuplaAperta = false;
 
                     List<x_riga_tabella> l_ok = null;
                     Boolean b_at_least_one = false;
@@ -3551,10 +3551,10 @@ namespace Docx2Xbrl
                                     // The tuple opens as soon as one mapped non-empty cell is
                                     // found, before it is known whether WriteVoceXbrl writes
                                     // anything.
-                                    if (bTuffoSemplice == false && bTotalRow == false)
+                                    if (bTuplaAperta == false && bTotalRow == false)
                                     {
                                         swXbrl.WriteLine(" <itcc-ci:" + sNomeTupla + ">");
-                                        bTuffoSemplice = true;
+                                        bTuplaAperta = true;
                                     }
 
                                     if (l_ok == null)
@@ -3562,7 +3562,7 @@ namespace Docx2Xbrl
                                         // The open-tuple flag doubles as bIsTupla: members are not
                                         // recorded as written, so the next tuple can repeat them,
                                         // while total-row facts are recorded.
-                                        bOk = WriteVoceXbrl(false, swXbrl, swLog, swErr, sVoceTaxo, sCol, sPeriodo, bTuffoSemplice, false, sTableName, iRow, iCol);
+                                        bOk = WriteVoceXbrl(false, swXbrl, swLog, swErr, sVoceTaxo, sCol, sPeriodo, bTuplaAperta, false, sTableName, iRow, iCol);
                                     }
                                     else
                                     {
@@ -3600,7 +3600,7 @@ namespace Docx2Xbrl
                         for (int ix = 0; ix < l_ok.Count && bOk; ++ix)
                         {
                             bOk = WriteVoceXbrl(b_at_least_one, swXbrl, swLog, swErr, l_ok[ix].s_voce_taxo, l_ok[ix].s_valore, l_ok[ix].s_periodo,
-                              bTuffoSemplice, false, sTableName, iRow, l_ok[ix].i_col, null);
+                              bTuplaAperta, false, sTableName, iRow, l_ok[ix].i_col, null);
                         }
                         l_ok.Clear();
                         l_ok = null;
@@ -3609,7 +3609,7 @@ namespace Docx2Xbrl
                     }
 
                     //CHIUDI TUPLA
-                    if (bTuffoSemplice == true)
+                    if (bTuplaAperta == true)
                     {
                         // A tuple opened in this row is always closed here, including after
                         // buffered writes.
@@ -3650,7 +3650,7 @@ namespace Docx2Xbrl
 
             string sVoceTaxo = "";
             Boolean bTotalRow = false;
-            Boolean bTuffoSemplice = false;
+            Boolean bTuplaAperta = false;
             string sPeriodo = "";
 
             try
@@ -3677,7 +3677,7 @@ namespace Docx2Xbrl
                     oCL11 = oCL12 = oCL13 = oCL14 = oCL15 = oCL16 = oCL17 = null;
 
                     bTotalRow = false;
-                    bTuffoSemplice = false;
+                    bTuplaAperta = false;
 
                     List<x_riga_tabella> l_ok = null;
                     Boolean b_at_least_one = false;
@@ -3798,15 +3798,15 @@ namespace Docx2Xbrl
 
                                 // The tuple opens on the first mapped value in visiting order, not
                                 // in column order.
-                                if (bTuffoSemplice == false && bTotalRow == false)
+                                if (bTuplaAperta == false && bTotalRow == false)
                                 {
                                     swXbrl.WriteLine(" <itcc-ci:" + sNomeTupla + ">");
-                                    bTuffoSemplice = true;
+                                    bTuplaAperta = true;
                                 }
 
                                 if (l_ok == null)
                                 {
-                                    bOk = WriteVoceXbrl(false, swXbrl, swLog, swErr, sVoceTaxo, sCol, sPeriodo, bTuffoSemplice, false, sTableName, iRow, iCol);
+                                    bOk = WriteVoceXbrl(false, swXbrl, swLog, swErr, sVoceTaxo, sCol, sPeriodo, bTuplaAperta, false, sTableName, iRow, iCol);
                                 }
                                 else
                                 {
@@ -3843,7 +3843,7 @@ namespace Docx2Xbrl
                         for (int ix = 0; ix < l_ok.Count && bOk; ++ix)
                         {
                             bOk = WriteVoceXbrl(b_at_least_one, swXbrl, swLog, swErr, l_ok[ix].s_voce_taxo, l_ok[ix].s_valore, l_ok[ix].s_periodo,
-                              bTuffoSemplice, false, sTableName, iRow, l_ok[ix].i_col, null);
+                              bTuplaAperta, false, sTableName, iRow, l_ok[ix].i_col, null);
                         }
                         l_ok.Clear();
                         l_ok = null;
@@ -3852,7 +3852,7 @@ namespace Docx2Xbrl
                     }
 
                     //CHIUDI TUPLA
-                    if (bTuffoSemplice == true)
+                    if (bTuplaAperta == true)
                     {
                         // Closed after the buffered writes, so every member sits inside the tuple.
                         swXbrl.WriteLine(" </itcc-ci:" + sNomeTupla + ">");
