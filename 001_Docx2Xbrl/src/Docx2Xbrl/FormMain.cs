@@ -265,11 +265,10 @@ namespace Docx2Xbrl
                 try
                 {
                     Object oMis = System.Reflection.Missing.Value;
-                    Microsoft.Office.Interop.Word.Application oApp = pWord;
                     // Quit is called through the _Application interface because the Application
                     // class also exposes a Quit event with the same name.
                     object oFalse = false;
-                    ((_Application)oApp).Quit(ref oFalse, ref oMis, ref oMis);
+                    ((_Application)pWord).Quit(ref oFalse, ref oMis, ref oMis);
                 }
                 catch
                 {
@@ -658,7 +657,7 @@ namespace Docx2Xbrl
                         {
                             sVet = sLine.Split(';'); //carica un vettore con i singoli elementi trovati
 
-                            Utility.pdicTaxo.Add(sVet[0].ToString().Trim(), sLine);
+                            Utility.pdicTaxo.Add(sVet[0].Trim(), sLine);
                         }
                     } //Fine While
 
@@ -716,9 +715,9 @@ namespace Docx2Xbrl
                                 // Rows with an empty second field have no row number and are skipped.
                                 // Fields 'AB' and '7' give the key 'AB;7', which is the same form
                                 // RetVoceTaxo builds from a table name and a Word row.
-                                if (sVet[1].ToString().Trim() != "")
+                                if (sVet[1].Trim() != "")
                                 {
-                                    sKey = sVet[0].ToString().Trim() + ";" + sVet[1].ToString().Trim();
+                                    sKey = sVet[0].Trim() + ";" + sVet[1].Trim();
                                     Utility.pdicTaxoBil.Add(sKey, sLine);
                                 }
                             }
@@ -746,9 +745,9 @@ namespace Docx2Xbrl
                                 sVet = sLine.Split(';');
                                 if (rowCount > 1 && sLine != "")
                                 {
-                                    if (sVet[1].ToString().Trim() != "")
+                                    if (sVet[1].Trim() != "")
                                     {
-                                        sKey = sVet[0].ToString().Trim() + ";" + sVet[1].ToString().Trim();
+                                        sKey = sVet[0].Trim() + ";" + sVet[1].Trim();
                                         Utility.pdicTaxoBil.Add(sKey, sLine);
                                     }
                                 }
@@ -770,7 +769,7 @@ namespace Docx2Xbrl
                         {
                             sVet = sLine.Split(';');
 
-                            Utility.pdicTaxoDesc.Add(sVet[0].ToString().Trim(), sLine);
+                            Utility.pdicTaxoDesc.Add(sVet[0].Trim(), sLine);
                         }
                     }
                     swFile4.Close();
@@ -803,9 +802,9 @@ namespace Docx2Xbrl
 
                             // Lines whose first field is empty or '0' are skipped; this also drops
                             // blank lines, because splitting an empty string yields one empty field.
-                            if (sVet[0].ToString().Trim() != "" && sVet[0].ToString().Trim() != "0")
+                            if (sVet[0].Trim() != "" && sVet[0].Trim() != "0")
                             {
-                                sKey = nomeFileProspetto + ";" + sVet[0].ToString().Trim();
+                                sKey = nomeFileProspetto + ";" + sVet[0].Trim();
                                 Utility.pdicTaxoTab.Add(sKey, sLine);
                             }
                         }
@@ -1425,7 +1424,7 @@ namespace Docx2Xbrl
                         {
                             count = stream.Read(buffer, 0, buffer.Length);
                             ms.Write(buffer, 0, count);
-                        } while (count != 00);
+                        } while (count != 0);
 
                         resultado = ms.ToArray();
                     }
@@ -1861,7 +1860,7 @@ namespace Docx2Xbrl
                     // Rows with fewer than five fields give an empty item.
                     if (sVetVal2.Count() > 4)
                     {
-                        sVal = sVetVal2[4].ToString().Trim();
+                        sVal = sVetVal2[4].Trim();
                     }
                     return sVal;
                 }
@@ -1887,7 +1886,7 @@ namespace Docx2Xbrl
 
             sKey = sTableName;
             Utility.pdicTaxoDesc.TryGetValue(sKey, out sVetVal);
-            return sVetVal.Split(';')[1].ToString().Trim();
+            return sVetVal.Split(';')[1].Trim();
         }
 
         /// <summary>
@@ -1920,7 +1919,7 @@ namespace Docx2Xbrl
             }
             else
             {
-                sVal = sVetVal2[iCol].ToString().Trim();
+                sVal = sVetVal2[iCol].Trim();
             }
             return sVal;
 
@@ -1956,7 +1955,7 @@ namespace Docx2Xbrl
                 Utility.pdicTaxoTab.TryGetValue(sKey, out sVetVal);
                 // The item may end in ':prev'; callers strip that suffix and switch to the
                 // previous period.
-                return sVetVal.Split(';')[iCol].ToString().Trim();
+                return sVetVal.Split(';')[iCol].Trim();
 
             }
             catch
@@ -2101,11 +2100,11 @@ namespace Docx2Xbrl
                     }
                     // Field 5 chooses the context: 'instant' uses the instant id and 'duration'
                     // the duration id; any other text adds no contextRef.
-                    if (sVetVal2[5].ToString().Trim().ToLower() == "instant")
+                    if (sVetVal2[5].Trim().ToLower() == "instant")
                     {
                         sTag = sTag + "contextRef = \"" + Utility.gsContextCurInstant + "\" ";
                     }
-                    if (sVetVal2[5].ToString().Trim().ToLower() == "duration")
+                    if (sVetVal2[5].Trim().ToLower() == "duration")
                     {
                         sTag = sTag + "contextRef = \"" + Utility.gsContextCurDuration + "\" ";
                     }
@@ -2147,26 +2146,26 @@ namespace Docx2Xbrl
                         sValue = "";
                         return true;
                     }
-                    if (sVetVal2[5].ToString().Trim().ToLower() == "instant")
+                    if (sVetVal2[5].Trim().ToLower() == "instant")
                     {
                         sTag = sTag + "contextRef = \"" + Utility.gsContextPrecInstant + "\" ";
                     }
-                    if (sVetVal2[5].ToString().Trim().ToLower() == "duration")
+                    if (sVetVal2[5].Trim().ToLower() == "duration")
                     {
                         sTag = sTag + "contextRef = \"" + Utility.gsContextPrecDuration + "\" ";
                     }
                 }
 
                 //gli attributi che si mettono dopo dipendono dal tipo della voce. Se è un numero allora si mettono i valori di unit id e decimals.
-                if ((sVetVal2[2].ToString().Trim().ToLower() == "xbrli:monetaryitemtype") || (sVetVal2[2].ToString().Trim().ToLower() == "xbrli:sharesitemtype") || (sVetVal2[2].ToString().Trim().ToLower()=="xbrli:decimalitemtype"))
+                if ((sVetVal2[2].Trim().ToLower() == "xbrli:monetaryitemtype") || (sVetVal2[2].Trim().ToLower() == "xbrli:sharesitemtype") || (sVetVal2[2].Trim().ToLower()=="xbrli:decimalitemtype"))
                 {
                     
                     // Decimal items keep their fraction; monetary and shares items lose it below.
-                    bool bIsDecimal = (sVetVal2[2].ToString().Trim().ToLower() == "xbrli:decimalitemtype");
+                    bool bIsDecimal = (sVetVal2[2].Trim().ToLower() == "xbrli:decimalitemtype");
 
                     // Shares use the shares unit; monetary and decimal items both get EUR, and all
                     // three get decimals="0".
-                    if (sVetVal2[2].ToString().Trim().ToLower() == "xbrli:sharesitemtype")
+                    if (sVetVal2[2].Trim().ToLower() == "xbrli:sharesitemtype")
                     {
                         sTag = sTag + "unitRef=\"shares\" decimals=\"0\" ";
                     }
@@ -2242,7 +2241,7 @@ namespace Docx2Xbrl
 
                 }
 
-                else if (sVetVal2[2].ToString().Trim().ToLower() == "num:percentitemtype")
+                else if (sVetVal2[2].Trim().ToLower() == "num:percentitemtype")
                 {
                     //remove '%' symbol        and spaces                     
                     sValue = sValue.Replace("%", "").Trim();
@@ -2270,7 +2269,7 @@ namespace Docx2Xbrl
                         // so 0.125 is written as '0.125'.
                         sValue = dVal.ToString("0.####").Replace(",", ".");
                         // Percentages are stated as fractions with the pure unit and two decimals.
-                        sTag = sTag + "unitRef=\"pure\" decimals=\"" + (2).ToString() + "\" ";
+                        sTag = sTag + "unitRef=\"pure\" decimals=\"2\" ";
                     }
                     else
                     {
@@ -2278,7 +2277,7 @@ namespace Docx2Xbrl
                     }
                 }
                 //fine gestione valori numerici
-                if (sVetVal2[2].ToString().Trim().ToLower() == "xbrli:dateitemtype")
+                if (sVetVal2[2].Trim().ToLower() == "xbrli:dateitemtype")
                 {
                     // Dates must be dd/mm/yyyy; anything else becomes empty and no element is
                     // written.
@@ -2760,8 +2759,6 @@ namespace Docx2Xbrl
                         if (Utility.gbFormat)
                         {
                           oCTd = oCL2;
-                          Microsoft.Office.Interop.Word.Range oTikTok = oCTd.Range;
-                          DateTime now_utc = System.DateTime.UtcNow;
                           int waitRetry = 0;
                           sOrigVal = null;
                           // The clipboard is tried only while no table has been queued; after the
@@ -3395,9 +3392,9 @@ namespace Docx2Xbrl
                                         string[] sTaxo_voce = _carica_taxo(sVoceTaxo);
                                         if (sTaxo_voce != null)
                                         {
-                                            if ((sTaxo_voce[2].ToString().Trim().ToLower() == "xbrli:monetaryitemtype") ||
-                                              (sTaxo_voce[2].ToString().Trim().ToLower() == "xbrli:sharesitemtype")
-                                              || (sTaxo_voce[2].ToString().Trim().ToLower() == "xbrli:decimalitemtype")
+                                            if ((sTaxo_voce[2].Trim().ToLower() == "xbrli:monetaryitemtype") ||
+                                              (sTaxo_voce[2].Trim().ToLower() == "xbrli:sharesitemtype")
+                                              || (sTaxo_voce[2].Trim().ToLower() == "xbrli:decimalitemtype")
                                               )
                                             {
                                                 // Dots and commas are removed before testing for
@@ -3570,9 +3567,9 @@ namespace Docx2Xbrl
                                         string[] sTaxo_voce = _carica_taxo(sVoceTaxo);
                                         if (sTaxo_voce != null)
                                         {
-                                            if ((sTaxo_voce[2].ToString().Trim().ToLower() == "xbrli:monetaryitemtype") ||
-                                              (sTaxo_voce[2].ToString().Trim().ToLower() == "xbrli:sharesitemtype")
-                                              || (sTaxo_voce[2].ToString().Trim().ToLower() == "xbrli:decimalitemtype")
+                                            if ((sTaxo_voce[2].Trim().ToLower() == "xbrli:monetaryitemtype") ||
+                                              (sTaxo_voce[2].Trim().ToLower() == "xbrli:sharesitemtype")
+                                              || (sTaxo_voce[2].Trim().ToLower() == "xbrli:decimalitemtype")
                                               )
                                             {
                                                 if (Utility.atof(sCol.Replace(".", "").Replace(",", "")) != 0.0)
@@ -3814,9 +3811,9 @@ namespace Docx2Xbrl
                                     string[] sTaxo_voce = _carica_taxo(sVoceTaxo);
                                     if (sTaxo_voce != null)
                                     {
-                                        if ((sTaxo_voce[2].ToString().Trim().ToLower() == "xbrli:monetaryitemtype") ||
-                                          (sTaxo_voce[2].ToString().Trim().ToLower() == "xbrli:sharesitemtype")
-                                          || (sTaxo_voce[2].ToString().Trim().ToLower() == "xbrli:decimalitemtype")
+                                        if ((sTaxo_voce[2].Trim().ToLower() == "xbrli:monetaryitemtype") ||
+                                          (sTaxo_voce[2].Trim().ToLower() == "xbrli:sharesitemtype")
+                                          || (sTaxo_voce[2].Trim().ToLower() == "xbrli:decimalitemtype")
                                           )
                                         {
                                             if (Utility.atof(sCol.Replace(".", "").Replace(",", "")) != 0.0)

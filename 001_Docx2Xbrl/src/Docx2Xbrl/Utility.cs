@@ -181,7 +181,7 @@ namespace Docx2Xbrl
         {
             try
             {
-                string myString = Environment.CommandLine.ToString().Trim();
+                string myString = Environment.CommandLine.Trim();
 
                 string sini = "";
                 int iLen = 0;
@@ -216,17 +216,17 @@ namespace Docx2Xbrl
                 // spaces, so the last character is the terminator and is cut off here. For example
                 // "abc\0   " becomes "abc\0", then "abc". A missing key leaves "\0", which becomes
                 // "".
-                gsVal_XbrlInstance = ReadIniFileKey(sini, "VALIDAZIONE", "xbrlInstanceCompletePath").ToString().Trim();
+                gsVal_XbrlInstance = ReadIniFileKey(sini, "VALIDAZIONE", "xbrlInstanceCompletePath").Trim();
 
                 if (gsVal_XbrlInstance.Length >= 1)
                     gsVal_XbrlInstance = gsVal_XbrlInstance.Substring(0, (gsVal_XbrlInstance.Length - 1));
 
-                gsVal_Token = ReadIniFileKey(sini, "VALIDAZIONE", "token").ToString().Trim();
+                gsVal_Token = ReadIniFileKey(sini, "VALIDAZIONE", "token").Trim();
 
                 if (gsVal_Token.Length >= 1)
                     gsVal_Token = gsVal_Token.Substring(0, (gsVal_Token.Length - 1));
 
-                gsVal_TebeResponse = ReadIniFileKey(sini, "VALIDAZIONE", "teberesponse").ToString().Trim();
+                gsVal_TebeResponse = ReadIniFileKey(sini, "VALIDAZIONE", "teberesponse").Trim();
 
                 if (gsVal_TebeResponse.Length >= 1)
                     gsVal_TebeResponse = gsVal_TebeResponse.Substring(0, (gsVal_TebeResponse.Length - 1));
@@ -234,7 +234,7 @@ namespace Docx2Xbrl
                 if (gsVal_TebeResponse == "")
                     gsVal_TebeResponse = "xml";
 
-                gsVal_ShowWarnings = ReadIniFileKey(sini, "VALIDAZIONE", "showWarnings").ToString().Trim();
+                gsVal_ShowWarnings = ReadIniFileKey(sini, "VALIDAZIONE", "showWarnings").Trim();
 
                 if (gsVal_ShowWarnings.Length >= 1)
                     gsVal_ShowWarnings = gsVal_ShowWarnings.Substring(0, (gsVal_ShowWarnings.Length - 1));
@@ -242,35 +242,35 @@ namespace Docx2Xbrl
                 if (gsVal_ShowWarnings == "")
                     gsVal_ShowWarnings = "false";
 
-                gsVal_Result = ReadIniFileKey(sini, "VALIDAZIONE", "ResultFile").ToString().Trim();
+                gsVal_Result = ReadIniFileKey(sini, "VALIDAZIONE", "ResultFile").Trim();
 
                 if (gsVal_Result.Length >= 1)
                     gsVal_Result = gsVal_Result.Substring(0, (gsVal_Result.Length - 1));
 
                 // Indirizzo del servizio di validazione; se manca vale quello scritto in CheckXbrl
-                gsVal_Url = ReadIniFileKey(sini, "VALIDAZIONE", "Url").ToString().Trim();
+                gsVal_Url = ReadIniFileKey(sini, "VALIDAZIONE", "Url").Trim();
 
                 if (gsVal_Url.Length >= 1)
                     gsVal_Url = gsVal_Url.Substring(0, (gsVal_Url.Length - 1));
                 #endregion
 
                 #region VISUALIZZAZIONE
-                gsVis_XbrlInstance = ReadIniFileKey(sini, "VISUALIZZAZIONE", "xbrlInstanceCompletePath").ToString().Trim();
+                gsVis_XbrlInstance = ReadIniFileKey(sini, "VISUALIZZAZIONE", "xbrlInstanceCompletePath").Trim();
 
                 if (gsVis_XbrlInstance.Length >= 1)
                     gsVis_XbrlInstance = gsVis_XbrlInstance.Substring(0, (gsVis_XbrlInstance.Length - 1));
 
-                gsVis_Token = ReadIniFileKey(sini, "VISUALIZZAZIONE", "token").ToString().Trim();
+                gsVis_Token = ReadIniFileKey(sini, "VISUALIZZAZIONE", "token").Trim();
 
                 if (gsVis_Token.Length >= 1)
                     gsVis_Token = gsVis_Token.Substring(0, (gsVis_Token.Length - 1));
 
-                gsVis_Result = ReadIniFileKey(sini, "VISUALIZZAZIONE", "ResultFile").ToString().Trim();
+                gsVis_Result = ReadIniFileKey(sini, "VISUALIZZAZIONE", "ResultFile").Trim();
 
                 if (gsVis_Result.Length >= 1)
                     gsVis_Result = gsVis_Result.Substring(0, (gsVis_Result.Length - 1));
 
-                gsVis_outputTF = ReadIniFileKey(sini, "VISUALIZZAZIONE", "outputTF").ToString().Trim();
+                gsVis_outputTF = ReadIniFileKey(sini, "VISUALIZZAZIONE", "outputTF").Trim();
 
                 if (gsVis_outputTF.Length >= 1)
                     gsVis_outputTF = gsVis_outputTF.Substring(0, (gsVis_outputTF.Length - 1));
@@ -279,7 +279,7 @@ namespace Docx2Xbrl
                     gsVis_outputTF = "html";
 
                 // Indirizzo del servizio di visualizzazione; se manca vale quello scritto in Xbrl2Html e Xbrl2Pdf
-                gsVis_Url = ReadIniFileKey(sini, "VISUALIZZAZIONE", "Url").ToString().Trim();
+                gsVis_Url = ReadIniFileKey(sini, "VISUALIZZAZIONE", "Url").Trim();
 
                 if (gsVis_Url.Length >= 1)
                     gsVis_Url = gsVis_Url.Substring(0, (gsVis_Url.Length - 1));
@@ -289,18 +289,18 @@ namespace Docx2Xbrl
                 // Here Trim(" \0") strips the terminator directly, so no Substring is needed. This
                 // key is read before TipoBilancio because gbConvertDesc decides below whether
                 // DateBilancio is required.
-                if (ReadIniFileKey(sini, "IMPOSTAZIONI", "Operazione").ToString().Trim(" \0".ToCharArray()).ToLower() == "converti_desc")
+                if (ReadIniFileKey(sini, "IMPOSTAZIONI", "Operazione").Trim(" \0".ToCharArray()).ToLower() == "converti_desc")
                 {
-                    gsFileCnvDa = ReadIniFileKey(sini, "IMPOSTAZIONI", "FileCnvDa").ToString().Trim(" \0".ToCharArray());
-                    gsFileCnvA = ReadIniFileKey(sini, "IMPOSTAZIONI", "FileCnvA").ToString().Trim(" \0".ToCharArray());
-                    gsCnvCsv = ReadIniFileKey(sini, "IMPOSTAZIONI", "CnvDef").ToString().Trim(" \0".ToCharArray());
+                    gsFileCnvDa = ReadIniFileKey(sini, "IMPOSTAZIONI", "FileCnvDa").Trim(" \0".ToCharArray());
+                    gsFileCnvA = ReadIniFileKey(sini, "IMPOSTAZIONI", "FileCnvA").Trim(" \0".ToCharArray());
+                    gsCnvCsv = ReadIniFileKey(sini, "IMPOSTAZIONI", "CnvDef").Trim(" \0".ToCharArray());
                     gbConvertDesc = true;
-                    string sTitle = ReadIniFileKey(sini, "IMPOSTAZIONI", "TitoloConversioni").ToString().Trim(" \0".ToCharArray());
+                    string sTitle = ReadIniFileKey(sini, "IMPOSTAZIONI", "TitoloConversioni").Trim(" \0".ToCharArray());
                     if (sTitle == "") sTitle = "Recupero descrizioni da anno precedente";
                     gsTitle = sTitle;
                 }
 
-                string m_s_hwnd = ReadIniFileKey(sini, "IMPOSTAZIONI", "progresshwnd").ToString().Trim();
+                string m_s_hwnd = ReadIniFileKey(sini, "IMPOSTAZIONI", "progresshwnd").Trim();
                 if (m_s_hwnd != "")
                 {
                     // Expected form is "<message id><TAB><window handle>", for example
@@ -314,17 +314,17 @@ namespace Docx2Xbrl
                     }
                 }
 
-                gsFileBase = ReadIniFileKey(sini, "IMPOSTAZIONI", "FileBase").ToString().Trim();
+                gsFileBase = ReadIniFileKey(sini, "IMPOSTAZIONI", "FileBase").Trim();
 
                 if (gsFileBase.Length >= 1)
                     gsFileBase = gsFileBase.Substring(0, (gsFileBase.Length - 1));
 
-                gsFile1 = ReadIniFileKey(sini, "IMPOSTAZIONI", "File1").ToString().Trim();
+                gsFile1 = ReadIniFileKey(sini, "IMPOSTAZIONI", "File1").Trim();
 
                 if (gsFile1.Length >= 1)
                     gsFile1 = gsFile1.Substring(0, (gsFile1.Length - 1));
 
-                gsFile2 = ReadIniFileKey(sini, "IMPOSTAZIONI", "File2").ToString().Trim();
+                gsFile2 = ReadIniFileKey(sini, "IMPOSTAZIONI", "File2").Trim();
 
                 if (gsFile2.Length >= 1)
                     gsFile2 = gsFile2.Substring(0, (gsFile2.Length - 1));
@@ -333,7 +333,7 @@ namespace Docx2Xbrl
                 if (gsFileBase != "")
                     return true;
 
-                gsDirRadice = ReadIniFileKey(sini, "IMPOSTAZIONI", "DirRadice").ToString().Trim();
+                gsDirRadice = ReadIniFileKey(sini, "IMPOSTAZIONI", "DirRadice").Trim();
 
                 if (gsDirRadice.Length >= 1)
                     gsDirRadice = gsDirRadice.Substring(0, (gsDirRadice.Length - 1));
@@ -347,7 +347,7 @@ namespace Docx2Xbrl
                     }
                 }
 
-                sFileRitorno = ReadIniFileKey(sini, "IMPOSTAZIONI", "TassonomiaRif").ToString().Trim(" \0".ToCharArray());
+                sFileRitorno = ReadIniFileKey(sini, "IMPOSTAZIONI", "TassonomiaRif").Trim(" \0".ToCharArray());
                 if (sFileRitorno != "")
                 {
                     gTAXO_RIF = sFileRitorno;
@@ -357,7 +357,7 @@ namespace Docx2Xbrl
                     gTAXO_RIF = "2014-11-17";
                 }
 
-                gsFileDoc = ReadIniFileKey(sini, "IMPOSTAZIONI", "FileDoc").ToString().Trim();
+                gsFileDoc = ReadIniFileKey(sini, "IMPOSTAZIONI", "FileDoc").Trim();
                 if (gsFileDoc.Length >= 1)
                     gsFileDoc = gsFileDoc.Substring(0, (gsFileDoc.Length - 1));
 
@@ -370,11 +370,11 @@ namespace Docx2Xbrl
                     }
                 }
 
-                gsFileXBRL = ReadIniFileKey(sini, "IMPOSTAZIONI", "FileXbrl").ToString().Trim();
+                gsFileXBRL = ReadIniFileKey(sini, "IMPOSTAZIONI", "FileXbrl").Trim();
                 if (gsFileXBRL.Length >= 1)
                     gsFileXBRL = gsFileXBRL.Substring(0, (gsFileXBRL.Length - 1));
 
-                gsTipoBil = ReadIniFileKey(sini, "IMPOSTAZIONI", "TipoBilancio").ToString().Trim();
+                gsTipoBil = ReadIniFileKey(sini, "IMPOSTAZIONI", "TipoBilancio").Trim();
                 if (gsTipoBil.Length >= 1)
                     gsTipoBil = gsTipoBil.Substring(0, (gsTipoBil.Length - 1));
 
@@ -390,7 +390,7 @@ namespace Docx2Xbrl
 
                     if (!gbConvertDesc)
                     {
-                        gsDateBil = ReadIniFileKey(sini, "IMPOSTAZIONI", "DateBilancio").ToString().Trim();
+                        gsDateBil = ReadIniFileKey(sini, "IMPOSTAZIONI", "DateBilancio").Trim();
                         if (gsDateBil.Length >= 1)
                             gsDateBil = gsDateBil.Substring(0, (gsDateBil.Length - 1));
                         if (gsDateBil == "")
@@ -422,7 +422,7 @@ namespace Docx2Xbrl
                         }
                     }
 
-                    gsFileRitorno = ReadIniFileKey(sini, "IMPOSTAZIONI", "FileRitorno").ToString().Trim();
+                    gsFileRitorno = ReadIniFileKey(sini, "IMPOSTAZIONI", "FileRitorno").Trim();
                     if (gsFileRitorno.Length >= 1)
                         gsFileRitorno = gsFileRitorno.Substring(0, (gsFileRitorno.Length - 1));
                     if (gsFileRitorno == "")
@@ -431,12 +431,12 @@ namespace Docx2Xbrl
                         return ritorno;
                     }
 
-                    gsFileLog = ReadIniFileKey(sini, "IMPOSTAZIONI", "FileLog").ToString().Trim();
+                    gsFileLog = ReadIniFileKey(sini, "IMPOSTAZIONI", "FileLog").Trim();
 
                     if (gsFileLog.Length >= 1)
                         gsFileLog = gsFileLog.Substring(0, (gsFileLog.Length - 1));
 
-                    gsEsciEChiudi = ReadIniFileKey(sini, "IMPOSTAZIONI", "EsciEChiudi").ToString().Trim();
+                    gsEsciEChiudi = ReadIniFileKey(sini, "IMPOSTAZIONI", "EsciEChiudi").Trim();
                     if (gsEsciEChiudi.Length >= 1)
                         gsEsciEChiudi = gsEsciEChiudi.Substring(0, (gsEsciEChiudi.Length - 1));
 
@@ -452,7 +452,7 @@ namespace Docx2Xbrl
                         return ritorno;
                     }
 
-                    gsDelay = ReadIniFileKey(sini, "IMPOSTAZIONI", "Delay").ToString().Trim();
+                    gsDelay = ReadIniFileKey(sini, "IMPOSTAZIONI", "Delay").Trim();
 
                     if (gsDelay.Length >= 1)
                         gsDelay = gsDelay.Substring(0, (gsDelay.Length - 1));
@@ -466,7 +466,7 @@ namespace Docx2Xbrl
                 }
 
                 string sProgress = "";
-                sProgress = ReadIniFileKey(sini, "IMPOSTAZIONI", "ViewProgress").ToString().Trim().ToUpper();
+                sProgress = ReadIniFileKey(sini, "IMPOSTAZIONI", "ViewProgress").Trim().ToUpper();
                 if (sProgress.Length >= 1)
                     sProgress = sProgress.Substring(0, (sProgress.Length - 1));
 
@@ -477,7 +477,7 @@ namespace Docx2Xbrl
                     gbViewProgress = true;
 
                 string sFormat = "";
-                sFormat = ReadIniFileKey(sini, "IMPOSTAZIONI", "FormatDesc").ToString().Trim().ToUpper();
+                sFormat = ReadIniFileKey(sini, "IMPOSTAZIONI", "FormatDesc").Trim().ToUpper();
                 if (sFormat.Length >= 1)
                     sFormat = sFormat.Substring(0, (sFormat.Length - 1));
 
@@ -493,7 +493,7 @@ namespace Docx2Xbrl
                 }
 
                 string sNullBil = "";
-                sNullBil = ReadIniFileKey(sini, "IMPOSTAZIONI", "ValoriNulliBilancio").ToString().Trim().ToUpper();
+                sNullBil = ReadIniFileKey(sini, "IMPOSTAZIONI", "ValoriNulliBilancio").Trim().ToUpper();
                 if (sNullBil.Length >= 1)
                     sNullBil = sNullBil.Substring(0, (sNullBil.Length - 1));
                 // The two null-value flags are only ever set to true here, never reset.
@@ -501,14 +501,14 @@ namespace Docx2Xbrl
                     gbNullBilValues = true;
 
                 string sNullTab = "";
-                sNullTab = ReadIniFileKey(sini, "IMPOSTAZIONI", "ValoriNulliTabelle").ToString().Trim().ToUpper();
+                sNullTab = ReadIniFileKey(sini, "IMPOSTAZIONI", "ValoriNulliTabelle").Trim().ToUpper();
                 if (sNullTab.Length >= 1)
                     sNullTab = sNullTab.Substring(0, (sNullTab.Length - 1));
                 if (sNullTab == "SI")
                     gbNullTabValues = true;
 
                 string sFormattaTabelleUtente = "";
-                sFormattaTabelleUtente = ReadIniFileKey(sini, "IMPOSTAZIONI", "FormattaTabelleUtente").ToString().Trim().ToUpper();
+                sFormattaTabelleUtente = ReadIniFileKey(sini, "IMPOSTAZIONI", "FormattaTabelleUtente").Trim().ToUpper();
                 if (sFormattaTabelleUtente.Length >= 1)
                     sFormattaTabelleUtente = sFormattaTabelleUtente.Substring(0, (sFormattaTabelleUtente.Length - 1));
                 if (sFormattaTabelleUtente == "NO")
@@ -517,7 +517,7 @@ namespace Docx2Xbrl
                 // The description copy keeps the title read from TitoloConversioni.
                 if (!gbConvertDesc)
                 {
-                    gsTitle = ReadIniFileKey(sini, "IMPOSTAZIONI", "TitoloFinestra").ToString().Trim();
+                    gsTitle = ReadIniFileKey(sini, "IMPOSTAZIONI", "TitoloFinestra").Trim();
                     if (gsTitle.Length >= 1)
                         gsTitle = gsTitle.Substring(0, (gsTitle.Length - 1));
                     if (gsTitle.Trim() == "") gsTitle = "Generazione File XBRL";
@@ -526,7 +526,7 @@ namespace Docx2Xbrl
                 // Reset before reading, so only an exact upper-case NO disables it. Unlike the
                 // keys above, this value is not upper-cased.
                 gbRiportaVersione = true;
-                string sRiportaVersione = ReadIniFileKey(sini, "IMPOSTAZIONI", "RiportaVersione").ToString().Trim();
+                string sRiportaVersione = ReadIniFileKey(sini, "IMPOSTAZIONI", "RiportaVersione").Trim();
                 if (sRiportaVersione.Length >= 1)
                     sRiportaVersione = sRiportaVersione.Substring(0, (sRiportaVersione.Length - 1));
                 if (sRiportaVersione == "NO")
@@ -571,7 +571,7 @@ namespace Docx2Xbrl
         {
             try
             {
-                string temp = new string(Convert.ToChar(32), 65536);
+                string temp = new string(' ', 65536);
                 Utility.GetPrivateProfileString(sSection, sKey, null, temp, 65536, iniFile);
 
                 return temp;
@@ -590,7 +590,7 @@ namespace Docx2Xbrl
         {
             try
             {
-                string temp = new string(Convert.ToChar(32), 65536);
+                string temp = new string(' ', 65536);
 
                 //Reads a string from the ini file.
                 Utility.GetPrivateProfileString(sSection, sKey, null, temp, 65536, iniFile);
