@@ -15,7 +15,7 @@ namespace Cysavex.Utilities.PDF {
         static readonly string pad3 = new string(' ', 9);
         static readonly string pad4 = new string(' ', 12);
 
-        PDFACompliance compilance = null;
+        PDFACompliance compliance = null;
         /// <summary>
         /// In single-file mode dirPDF holds the file path itself, not a folder. PDFNet is
         /// initialized once per call and terminated in finally, so every conversion must run inside
@@ -55,16 +55,15 @@ namespace Cysavex.Utilities.PDF {
             {
                 // Releases a compliance object left open when a conversion throws before its own
                 // Dispose.
-                if (compilance != null)
-                    compilance.Dispose();
+                if (compliance != null)
+                    compliance.Dispose();
 
                 PDFNet.Terminate();
             }
         }
         private void ConvertFile(string filePDF, string dirPDFA)
         {
-            string strExt = string.Empty;
-            strExt = Path.GetExtension(filePDF);
+            string strExt = Path.GetExtension(filePDF);
             // The extension test ignores case, so ".PDF" is converted too.
             if (strExt.ToLower() == ".pdf")
             {
@@ -79,15 +78,15 @@ namespace Cysavex.Utilities.PDF {
 
             // The first object converts the source and is disposed before the second only
             // validates the saved output.
-            compilance = new PDFACompliance(true, filePDF, null, PDFACompliance.Conformance.e_Level1B, null, 10, false);
-            compilance.SaveAs(filePDFA, true);
-            compilance.Dispose();
+            compliance = new PDFACompliance(true, filePDF, null, PDFACompliance.Conformance.e_Level1B, null, 10, false);
+            compliance.SaveAs(filePDFA, true);
+            compliance.Dispose();
 
             //Test convert PDFA
-            compilance = new PDFACompliance(false, filePDFA, null, PDFACompliance.Conformance.e_Level1B, null, 10, false);
-            PrintResults(compilance, filePDFA);
+            compliance = new PDFACompliance(false, filePDFA, null, PDFACompliance.Conformance.e_Level1B, null, 10, false);
+            PrintResults(compliance, filePDFA);
 
-            compilance.Dispose();
+            compliance.Dispose();
         }
 
         /// <summary>
@@ -114,7 +113,7 @@ namespace Cysavex.Utilities.PDF {
                 int num_refs = pdf_a.GetRefObjCount(err);
                 if (num_refs > 0)
                 {
-                    Helper.LogMsg(string.Format(pad3+"-Objects:", new object[] { }));
+                    Helper.LogMsg(pad3 + "-Objects:");
                     // j is advanced inside the test so the separator is skipped after the last
                     // object.
                     for (int j = 0; j < num_refs; )

@@ -49,9 +49,9 @@ namespace Cysavex.Utilities.PDF {
 
         internal static void ElaboraInBatch() {
             Helper.LogMsg(string.Format("Inizio Elaborazione   {0}", DateTime.Now));
-            Helper.LogMsg(string.Format(""));
+            Helper.LogMsg("");
             try {
-                Helper.LogMsg(string.Format("Conversione files PDF in PDFA1-B"));
+                Helper.LogMsg("Conversione files PDF in PDFA1-B");
                 string dirPDFA;
                 if (Helper.SiSingoloFile)
                     dirPDFA = Path.Combine(Path.GetDirectoryName(Helper.dirInput), "PDFA");
@@ -75,7 +75,7 @@ namespace Cysavex.Utilities.PDF {
                 Helper.LogMsg(exc.Message, MessageTip.Critical);
             }
             finally {
-                Helper.LogMsg(string.Format(""));
+                Helper.LogMsg("");
                 Helper.LogMsg(string.Format("Fine elaborazione     {0} , Exit status: {1}", DateTime.Now, Helper.ExitStato.ToString()));
                 Helper.LogMsgClose();
             }
